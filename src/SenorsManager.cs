@@ -183,13 +183,13 @@ public class SenorsManager : MonoBehaviour
                 routeErrorCheck = false;
                 routeErrorTimer = 0;
             }
-            if (myAiController.progressDistance >= routePosErrorDetect + 10 && myAiController.RaceDirection == AiController.RD.forwardDirection)
+            if (myAiController.progressDistance >= routePosErrorDetect + 10 && myAiController.RaceDirection == AiController.RD.normalDirectioin)
             {
                 myAiController.routeError = false;
                 routeErrorCheck = false;
                 routeErrorTimer = 0;
             }
-            if (myAiController.progressDistance >= routePosErrorDetect - 10 && myAiController.RaceDirection == AiController.RD.reverseDirection)
+            if (myAiController.progressDistance <= routePosErrorDetect - 10 && myAiController.RaceDirection == AiController.RD.reverseDirection)
             {
                 myAiController.routeError = false;
                 routeErrorCheck = false;
@@ -368,7 +368,7 @@ public class SenorsManager : MonoBehaviour
                 // A negative dot means the other car lies beyond the progress point along the
                 // route, which is ahead when racing forward. The reverse case below uses the
                 // opposite sign.
-                if (Vector3.Dot(dv, myAiController.progressPoint.direction) < 0f && myAiController.RaceDirection == AiController.RD.forwardDirection)
+                if (Vector3.Dot(dv, myAiController.progressPoint.direction) < 0f && myAiController.RaceDirection == AiController.RD.normalDirectioin)
                 {
                     myAiController.crashAlert = true;
                     crashAlert = true;

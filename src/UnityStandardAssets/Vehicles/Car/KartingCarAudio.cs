@@ -48,7 +48,7 @@ namespace UnityStandardAssets.Vehicles.Car
 
             accelSource = SetUpEngineAudioSource(engineAccelClip);
 
-            noAccelSource = SetUpEngineAudioSource(engineAccelClip);
+            noAccelSource = SetUpEngineAudioSource(engineNoAccelClip);
             
         }
 
