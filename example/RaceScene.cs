@@ -127,16 +127,18 @@ public static class RaceScene
 	static void Circuit(PhysicMaterial trackPM, PhysicMaterial grassPM)
 	{
 		GameObject circuit = Obj("Circuit", null, "Circuit");
-		Vector3 last = Vector3.zero;
+		Vector3 roadStart = Vector3.zero, last = Vector3.zero;
 		int n = 0;
 		for (float d = 0; d < 2 * Straight + 2 * Mathf.PI * Radius - 0.5f; d += 4f, n++)
 		{
 			Vector3 p = StadiumPoint(d);
 			Obj("Waypoint" + n.ToString("000"), circuit.transform, p);
-			if (n > 0) Road(last, p, trackPM);
+			// One road box for each run of waypoints that keeps its heading within a few degrees.
+			if (n > 1 && Vector3.Angle(last - roadStart, p - last) > 12) { Road(roadStart, last, trackPM); roadStart = last; }
 			last = p;
 		}
-		Road(last, StadiumPoint(0), trackPM);
+		Road(roadStart, last, trackPM);
+		Road(last, Vector3.zero, trackPM);
 		circuit.AddComponent<WaypointCircuit>();
 		GameObject grass = Obj("Grass");
 		Add<BoxCollider>(grass, "sharedMaterial", grassPM, "size", new Vector3(600, 1, 300), "center", new Vector3(0, -0.52f, Radius));

@@ -1,8 +1,9 @@
 /*
  * Keeps a ring of at most maxMarks skid mark sections and draws them as one mesh on this object's
- * MeshFilter. Each new section may link to an earlier one, and every linked pair becomes a quad
- * markWidth wide whose vertex alpha carries the skid intensity. When the ring is full the oldest
- * section is overwritten and the sections that led into it lose their link.
+ * MeshFilter, rebuilt once a frame after marks were added. Each new section may link to an
+ * earlier one, and every linked pair becomes a quad markWidth wide whose vertex alpha carries the
+ * skid intensity. When the ring is full the oldest section is overwritten and the sections that
+ * led into it lose their link.
  */
 using UnityEngine;
 
@@ -25,6 +26,7 @@ public class Skidmarks : MonoBehaviour
 	private MarkSection[] skidmarks;
 	private int markIndex;
 	private Mesh marksMesh;
+	private bool updated;
 
 	void Awake()
 	{
@@ -62,8 +64,18 @@ public class Skidmarks : MonoBehaviour
 		skidmarks[index].lastIndex = (lastIndex >= 0 && lastIndex < maxMarks && lastIndex != index) ? lastIndex : -1;
 
 		markIndex = (markIndex + 1) % maxMarks;
-		UpdateSkidmarksMesh();
+		updated = true;
 		return index;
+	}
+
+	// The mesh is rebuilt once a frame, however many marks the wheels added in it.
+	void LateUpdate()
+	{
+		if (updated)
+		{
+			updated = false;
+			UpdateSkidmarksMesh();
+		}
 	}
 
 	private void UpdateSkidmarksMesh()

@@ -22,7 +22,7 @@ namespace UnityEngine
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
+		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static int building;
 		static string pendingScene;
 		static AsyncOperation pendingAsync;
@@ -281,7 +281,7 @@ namespace UnityEngine
 
 		static void Send(string message)
 		{
-			foreach (MonoBehaviour m in behaviours.ToList()) if (m.started && Ready(m)) Call(m, message);
+			foreach (MonoBehaviour m in behaviours.ToList()) if (m.started && Has(m, message) && Ready(m)) Call(m, message);
 		}
 
 		internal static object Call(MonoBehaviour m, string name, params object[] args)
@@ -298,11 +298,11 @@ namespace UnityEngine
 
 		static MethodInfo Method(Type type, string name)
 		{
-			var key = Tuple.Create(type, name);
-			if (methods.TryGetValue(key, out MethodInfo mi)) return mi;
+			if (!methods.TryGetValue(type, out var byName)) methods[type] = byName = new Dictionary<string, MethodInfo>();
+			if (byName.TryGetValue(name, out MethodInfo mi)) return mi;
 			for (Type t = type; t != null && mi == null; t = t.BaseType)
 				mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name);
-			return methods[key] = mi;
+			return byName[name] = mi;
 		}
 
 		// ---- invokes and coroutines ----

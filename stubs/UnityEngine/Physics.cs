@@ -100,13 +100,14 @@ namespace UnityEngine
 
 		static readonly List<Collider> colliders = new List<Collider>();
 		static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+		static readonly Dictionary<Rigidbody, WheelCollider[]> wheelsOf = new Dictionary<Rigidbody, WheelCollider[]>();
 
 		internal static void Added(Component c)
 		{
 			if (c is Collider col) colliders.Add(col);
 			if (c is Rigidbody rb) bodies.Add(rb);
 		}
-		internal static void Reset() { colliders.Clear(); bodies.Clear(); }
+		internal static void Reset() { colliders.Clear(); bodies.Clear(); wheelsOf.Clear(); }
 
 		static bool Live(Component c) { return !c.destroyed && c.gameObject.activeInHierarchy; }
 
@@ -114,19 +115,20 @@ namespace UnityEngine
 		{
 			colliders.RemoveAll(c => c.destroyed);
 			bodies.RemoveAll(b => b.destroyed);
+			List<Shape> shapes = Shapes();
 			foreach (Rigidbody rb in bodies.Where(Live).ToList())
 			{
 				if (rb.isKinematic) continue;
-				Drive(rb, dt);
+				Drive(rb, shapes, dt);
 				rb.transform.position += rb.velocity * dt;
 			}
 			Contacts();
 		}
 
 		// ---- wheels: a plain kinematic kart ----
-		static void Drive(Rigidbody rb, float dt)
+		static void Drive(Rigidbody rb, List<Shape> shapes, float dt)
 		{
-			WheelCollider[] wheels = rb.GetComponentsInTree<WheelCollider>();
+			if (!wheelsOf.TryGetValue(rb, out WheelCollider[] wheels) || wheels.Any(w => w.destroyed)) wheelsOf[rb] = wheels = rb.GetComponentsInTree<WheelCollider>();
 			Transform body = rb.transform;
 			if (wheels.Length == 0)
 			{
@@ -142,7 +144,7 @@ namespace UnityEngine
 			float rearZ = wheels.Min(w => body.InverseTransformPoint(w.transform.position).z);
 			foreach (WheelCollider w in wheels)
 			{
-				w.grounded = Live(w) && w.enabled && Ground(w, out w.hit);
+				w.grounded = Live(w) && w.enabled && Ground(w, shapes, out w.hit);
 				if (!w.grounded) { w.rpm = 0; continue; }
 				float radiusMass = Math.Max(0.01f, w.radius) * Math.Max(0.01f, rb.mass);
 				accel += w.motorTorque / radiusMass * w.forwardFriction.stiffness;
@@ -167,51 +169,67 @@ namespace UnityEngine
 			body.rotation = Quaternion.AngleAxis(yawRate * Mathf.Rad2Deg * dt, body.up) * body.rotation;
 		}
 
-		static bool Ground(WheelCollider w, out WheelHit hit)
+		/// <summary>A collider's world pose for one step: centre, the three half axes and a bounding reach.</summary>
+		class Shape
+		{
+			public Collider c; public Rigidbody rb; public Vector3 center; public Vector3[] axes; public float reach;
+			public Shape(Collider c)
+			{
+				this.c = c; rb = c.attachedRigidbody; center = c.WorldCenter;
+				axes = new[] { c.Extent(0), c.Extent(1), c.Extent(2) };
+				reach = c is SphereCollider ? axes[0].magnitude : (axes[0] + axes[1] + axes[2]).magnitude + 1e-4f;
+			}
+		}
+
+		static List<Shape> Shapes()
+		{
+			return colliders.Where(c => !(c is WheelCollider) && c.enabled && Live(c)).Select(c => new Shape(c)).ToList();
+		}
+
+		static bool Ground(WheelCollider w, List<Shape> shapes, out WheelHit hit)
 		{
 			hit = new WheelHit();
 			Vector3 from = w.transform.TransformPoint(w.center);
 			float reach = w.radius + w.suspensionDistance + 0.05f, best = float.MaxValue;
 			Rigidbody own = w.attachedRigidbody;
-			foreach (Collider c in colliders)
+			foreach (Shape s in shapes)
 			{
-				if (c is WheelCollider || c.isTrigger || !c.enabled || !Live(c) || (own != null && c.attachedRigidbody == own)) continue;
-				if (RayDown(c, from, out float distance, out Vector3 normal) && distance <= reach && distance < best)
+				if (s.c.isTrigger || (own != null && s.rb == own)) continue;
+				float dx = from.x - s.center.x, dz = from.z - s.center.z;
+				if (dx * dx + dz * dz > s.reach * s.reach) continue;
+				if (RayDown(s, from, out float distance, out Vector3 normal) && distance <= reach && distance < best)
 				{
 					best = distance;
-					hit = new WheelHit { collider = c, point = from + Vector3.down * distance, normal = normal, force = 1 };
+					hit = new WheelHit { collider = s.c, point = from + Vector3.down * distance, normal = normal, force = 1 };
 				}
 			}
 			return hit.collider != null;
 		}
 
 		/// <summary>A ray straight down from a point against a box or sphere.</summary>
-		static bool RayDown(Collider c, Vector3 from, out float distance, out Vector3 normal)
+		static bool RayDown(Shape s, Vector3 from, out float distance, out Vector3 normal)
 		{
 			distance = 0; normal = Vector3.up;
-			if (c is SphereCollider s)
+			if (s.c is SphereCollider)
 			{
-				Vector3 d = from - c.WorldCenter;
-				float r = s.radius * c.transform.lossyScale.x, flat = d.x * d.x + d.z * d.z;
+				Vector3 d = from - s.center;
+				float r = s.reach, flat = d.x * d.x + d.z * d.z;
 				if (flat > r * r) return false;
-				float top = c.WorldCenter.y + (float)Math.Sqrt(r * r - flat);
+				float top = s.center.y + (float)Math.Sqrt(r * r - flat);
 				distance = from.y - top;
-				normal = (new Vector3(from.x, top, from.z) - c.WorldCenter).normalized;
+				normal = (new Vector3(from.x, top, from.z) - s.center).normalized;
 				return distance >= -r;
 			}
-			Vector3 o = c.WorldCenter;
 			float tMin = float.MinValue, tMax = float.MaxValue;
-			for (int i = 0; i < 3; i++)
+			foreach (Vector3 half in s.axes)
 			{
-				Vector3 axis = c.Extent(i);
-				float half = axis.magnitude;
-				if (half == 0) return false;
-				axis /= half;
-				float e = Vector3.Dot(from - o, axis), f = Vector3.Dot(Vector3.down, axis);
-				if (Math.Abs(f) < 1e-6f) { if (Math.Abs(e) > half) return false; continue; }
-				float t1 = (-half - e) / f, t2 = (half - e) / f;
-				Vector3 n = f < 0 ? axis : -axis;
-				if (Math.Min(t1, t2) > tMin) { tMin = Math.Min(t1, t2); normal = n; }
+				float size = half.magnitude;
+				if (size == 0) return false;
+				Vector3 axis = half / size;
+				float e = Vector3.Dot(from - s.center, axis), f = Vector3.Dot(Vector3.down, axis);
+				if (Math.Abs(f) < 1e-6f) { if (Math.Abs(e) > size) return false; continue; }
+				float t1 = (-size - e) / f, t2 = (size - e) / f;
+				if (Math.Min(t1, t2) > tMin) { tMin = Math.Min(t1, t2); normal = f < 0 ? axis : -axis; }
 				tMax = Math.Min(tMax, Math.Max(t1, t2));
 				if (tMin > tMax) return false;
 			}
@@ -222,21 +240,22 @@ namespace UnityEngine
 		// ---- contacts: trigger and collision messages ----
 		static void Contacts()
 		{
-			List<Collider> live = colliders.Where(c => !(c is WheelCollider) && c.enabled && Live(c)).ToList();
-			Dictionary<Collider, Rigidbody> body = live.ToDictionary(c => c, c => c.attachedRigidbody);
+			List<Shape> live = Shapes();
+			var byCollider = live.ToDictionary(x => x.c);
 			foreach (Collider a in colliders.ToList())
 				foreach (Collider b in a.touching.ToList())
-					if (!live.Contains(a) || !live.Contains(b) || !Overlap(a, b)) { a.touching.Remove(b); b.touching.Remove(a); Message(a, b, "Exit"); }
+					if (!byCollider.ContainsKey(a) || !byCollider.ContainsKey(b) || !Overlap(byCollider[a], byCollider[b])) { a.touching.Remove(b); b.touching.Remove(a); Message(a, b, "Exit"); }
+			// Sweep along x: only shapes whose spans overlap there are tested.
+			live.Sort((p, q) => (p.center.x - p.reach).CompareTo(q.center.x - q.reach));
 			for (int i = 0; i < live.Count; i++)
-				for (int j = i + 1; j < live.Count; j++)
+				for (int j = i + 1; j < live.Count && live[j].center.x - live[j].reach <= live[i].center.x + live[i].reach; j++)
 				{
-					Collider a = live[i], b = live[j];
-					Rigidbody ra = body[a], rb = body[b];
-					if ((ra == null && rb == null) || ra == rb || a.destroyed || b.destroyed) continue;
-					if (a.touching.Contains(b)) { Message(a, b, "Stay"); continue; }
+					Shape a = live[i], b = live[j];
+					if ((a.rb == null && b.rb == null) || a.rb == b.rb || a.c.destroyed || b.c.destroyed) continue;
+					if (a.c.touching.Contains(b.c)) { Message(a.c, b.c, "Stay"); continue; }
 					if (!Overlap(a, b)) continue;
-					a.touching.Add(b); b.touching.Add(a);
-					Message(a, b, "Enter");
+					a.c.touching.Add(b.c); b.c.touching.Add(a.c);
+					Message(a.c, b.c, "Enter");
 				}
 		}
 
@@ -260,31 +279,27 @@ namespace UnityEngine
 		}
 
 		/// <summary>Separating-axis test between two oriented boxes (a sphere counts as its box).</summary>
-		static bool Overlap(Collider a, Collider b)
+		static bool Overlap(Shape a, Shape b)
 		{
-			Vector3 d = b.WorldCenter - a.WorldCenter;
-			float reach = a.HalfExtents.magnitude * Max(a.transform.lossyScale) + b.HalfExtents.magnitude * Max(b.transform.lossyScale);
+			Vector3 d = b.center - a.center;
+			float reach = a.reach + b.reach;
 			if (d.sqrMagnitude > reach * reach) return false;
-			if (a is SphereCollider && b is SphereCollider)
-			{
-				float r = a.Extent(0).magnitude + b.Extent(0).magnitude;
-				return d.sqrMagnitude <= r * r;
-			}
-			Vector3[] ea = { a.Extent(0), a.Extent(1), a.Extent(2) }, eb = { b.Extent(0), b.Extent(1), b.Extent(2) };
-			var axes = new List<Vector3>();
-			axes.AddRange(ea); axes.AddRange(eb);
-			foreach (Vector3 x in ea) foreach (Vector3 y in eb) axes.Add(Vector3.Cross(x, y));
+			if (a.c is SphereCollider && b.c is SphereCollider) return true;
+			var axes = new List<Vector3>(a.axes);
+			axes.AddRange(b.axes);
+			foreach (Vector3 x in a.axes) foreach (Vector3 y in b.axes) axes.Add(Vector3.Cross(x, y));
 			foreach (Vector3 raw in axes)
 			{
 				if (raw.sqrMagnitude < 1e-8f) continue;
 				Vector3 axis = raw.normalized;
-				float ra = ea.Sum(e => Math.Abs(Vector3.Dot(e, axis))), rb = eb.Sum(e => Math.Abs(Vector3.Dot(e, axis)));
+				float ra = 0, rb = 0;
+				foreach (Vector3 e in a.axes) ra += Math.Abs(Vector3.Dot(e, axis));
+				foreach (Vector3 e in b.axes) rb += Math.Abs(Vector3.Dot(e, axis));
 				if (Math.Abs(Vector3.Dot(d, axis)) > ra + rb) return false;
 			}
 			return true;
 		}
 
-		static float Max(Vector3 s) { return Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); }
 
 		internal static T[] GetComponentsInTree<T>(this Component c)
 		{

@@ -67,8 +67,9 @@ namespace UnityStandardAssets.Utility
 			}
 
 			// The first segment that ends beyond d holds it; a segment of zero length never does,
-			// so its direction is never asked for.
-			int seg = 0;
+			// so its direction is never asked for. A binary search finds where to start looking.
+			int seg = System.Array.BinarySearch(distances, d);
+			seg = seg >= 0 ? seg : ~seg - 1;
 			while (seg < points.Length - 1 && d >= distances[seg + 1])
 			{
 				seg++;
