@@ -168,13 +168,13 @@ namespace UnityEngine
 			if (obj.destroyed) return;
 			if (obj is GameObject g)
 			{
+				g.destroyed = true;
 				foreach (Transform child in g.transform.children.ToList()) DestroyNow(child.gameObject);
 				foreach (Component c in g.components.ToList()) DestroyNow(c);
 				g.transform.parent?.children.Remove(g.transform);
-				g.destroyed = true;
 				return;
 			}
-			if (obj is Transform) { DestroyNow(((Component)obj).gameObject); return; }
+			if (obj is Transform t && !t.gameObject.destroyed) { DestroyNow(t.gameObject); return; }
 			if (obj is MonoBehaviour m)
 			{
 				if (m.onEnableSent) Call(m, "OnDisable");
