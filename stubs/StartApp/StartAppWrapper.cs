@@ -5,27 +5,27 @@ namespace StartApp
 	{
 		public static void loadAd()
 		{
-			System.Console.WriteLine("[ads] load interstitial");
+			UnityEngine.Debug.Log("[ads] load interstitial");
 		}
 
 		public static void showSplash()
 		{
-			System.Console.WriteLine("[ads] show splash");
+			UnityEngine.Debug.Log("[ads] show splash");
 		}
 
 		public static void addBanner()
 		{
-			System.Console.WriteLine("[ads] show banner");
+			UnityEngine.Debug.Log("[ads] show banner");
 		}
 
 		public static void removeBanner()
 		{
-			System.Console.WriteLine("[ads] hide banner");
+			UnityEngine.Debug.Log("[ads] hide banner");
 		}
 
 		public static void showAd()
 		{
-			System.Console.WriteLine("[ads] show interstitial");
+			UnityEngine.Debug.Log("[ads] show interstitial");
 		}
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace StartApp
 		/// </summary>
 		public static bool onBackPressed(string gameObjectName)
 		{
-			System.Console.WriteLine("[ads] back pressed on " + gameObjectName + ", no exit ad");
+			UnityEngine.Debug.Log("[ads] back pressed on " + gameObjectName + ", no exit ad");
 			return false;
 		}
 	}
