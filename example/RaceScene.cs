@@ -102,7 +102,7 @@ public static class RaceScene
 		Button("RateButton", menuButtons, menu.RateGame);
 		Transform settings = Group("RaceSettings", canvas, out ButtonAnim settingsAnim);
 		Button("SettingsBackButton", settings, menu.SettingOff);
-		Settings(settings.gameObject, tilt, input);
+		SettingsPanel(settings.gameObject, tilt, input);
 		GameObject driveGraph = Obj("DriveGraph", canvas.transform);
 		DriveGraphManager graph = Add<DriveGraphManager>(driveGraph, "baseImage", driveGraph.AddComponent<Image>(),
 			"steerBase", Obj("SteerGraph", driveGraph.transform), "gasBase", Obj("GasGraph", driveGraph.transform), "brakeBase", Obj("BrakeGraph", driveGraph.transform));
@@ -120,7 +120,7 @@ public static class RaceScene
 		menu.guagesAnim = gaugesAnim;
 		menu.controlButtonsAnim = controlsAnim;
 		menu.finishDialogAnim = finishAnim;
-		Set(menu, "myScreenOnOff", LoadingScreen(canvas.transform, false, false, null));
+		Set(menu, "myScreenOnOff", LoadingScreen(canvas.transform, null, Color.black));
 		Add<FpsData>(Text("Fps", canvas.transform).gameObject);
 	}
 
@@ -211,16 +211,6 @@ public static class RaceScene
 		Add<PositinImageManager>(label, "positionText", Text("PositionLabelText", label.transform));
 		label.SetActive(false);
 		return label;
-	}
-
-	static void Settings(GameObject panel, CameraTiltManager tilt, JoystickInputManager input)
-	{
-		Add<VisualAdjustManager>(panel, "camTiltSlider", Slider("CamTiltSlider", panel.transform, 0, 1, true),
-			"skidmarkSlider", Slider("SkidmarkSlider", panel.transform, -1, 1, true), "antiAliasingSlider", Slider("AntiAliasingSlider", panel.transform, 0, 3, true),
-			"speedTypeSlider", Slider("SpeedTypeSlider", panel.transform, -1, 0, true), "musicVolSlider", Slider("MusicVolSlider", panel.transform, 0, 1, false),
-			"sfxVolSlider", Slider("SfxVolSlider", panel.transform, 0, 1, false), "camTiltCover", Obj("CamTiltCover", panel.transform), "myCameraTiltManager", tilt);
-		Add<DriveAdjustManager>(panel, "steeringSensSlider", Slider("SteeringSensSlider", panel.transform, 0.5f, 2, false),
-			"brakePowerSlider", Slider("BrakePowerSlider", panel.transform, 0.3f, 1, false), "JIM", input);
 	}
 
 	/// <summary>Touch controls: steering, gas, brake and the auto-gas brake slider, in screen points.</summary>

@@ -1,9 +1,8 @@
 /*
- * Slides a group of buttons in and out of view. Awake parks the group at its shown place plus
- * hiddenOffset with its children turned off; the group itself stays on so Update keeps running.
+ * Slides a group of buttons in and out of view. Awake parks the group out of view, at its shown
+ * place plus hiddenOffset (below the screen); its buttons stay active, so scripts still find them.
  * MoveButtons waits its delay in unscaled time, so menus still move while the game is paused, then
- * slides the group in, turning the children on as it starts, or out, turning them off once it is
- * fully out. A later call replaces one that is still waiting.
+ * slides the group in or out. A later call replaces one that is still waiting.
  */
 using UnityEngine;
 
@@ -30,7 +29,6 @@ public class ButtonAnim : MonoBehaviour
 		shownPos = transform.localPosition;
 		hiddenPos = shownPos + hiddenOffset;
 		transform.localPosition = hiddenPos;
-		SetButtonsActive(false);
 	}
 
 	public void MoveButtons(bool show, float delay)
@@ -50,10 +48,6 @@ public class ButtonAnim : MonoBehaviour
 				waiting = false;
 				moving = true;
 				moveShow = waitingShow;
-				if (moveShow)
-				{
-					SetButtonsActive(true);
-				}
 			}
 		}
 
@@ -64,19 +58,7 @@ public class ButtonAnim : MonoBehaviour
 			if (transform.localPosition == target)
 			{
 				moving = false;
-				if (!moveShow)
-				{
-					SetButtonsActive(false);
-				}
 			}
-		}
-	}
-
-	private void SetButtonsActive(bool active)
-	{
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			transform.GetChild(i).gameObject.SetActive(active);
 		}
 	}
 }
