@@ -206,10 +206,12 @@ public static class RaceScene
 
 	static GameObject PositionLabel()
 	{
-		GameObject label = Obj("PositionLabel");
+		// The prefab is active, kept under an inactive holder so it is neither found nor updated.
+		GameObject holder = Obj("Prefabs");
+		holder.SetActive(false);
+		GameObject label = Obj("PositionLabel", holder.transform);
 		label.AddComponent<Image>();
 		Add<PositinImageManager>(label, "positionText", Text("PositionLabelText", label.transform));
-		label.SetActive(false);
 		return label;
 	}
 

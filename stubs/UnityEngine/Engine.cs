@@ -85,8 +85,8 @@ namespace UnityEngine
 			RunCoroutines(false);
 			Send("LateUpdate");
 			Send("OnGUI");
-			RunCoroutines(true);
 			RunDestroys();
+			RunCoroutines(true);
 			AudioSource.Advance(Time.unscaledDeltaTime);
 			Input.EndFrame();
 			if (pendingAsync != null) pendingAsync.Advance();
