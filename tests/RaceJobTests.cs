@@ -412,7 +412,7 @@ public class RaceJobTests : GameTest
 			Assert.True(engine[0].pitch >= pitch && !brakeLight.enabled);
 			pitch = engine[0].pitch;
 			Assert.Equal(15 * pcar.Revs + 1, pitch, 3);
-			Assert.Equal(0.5f + pcar.Revs, engine[0].volume, 3);
+			Assert.Equal(Mathf.Clamp01(0.5f + pcar.Revs), engine[0].volume, 3);
 		});
 		Assert.True(pitch > 8 && !skid.isPlaying && marks.vertices.Length == 0);
 		Assert.All(wheels, w => Assert.True(w.wheelOnTrack && w.GetComponent<WheelCollider>().sidewaysFriction.stiffness == 1));
@@ -433,7 +433,7 @@ public class RaceJobTests : GameTest
 		Do("axis Horizontal 0", "axis Vertical -1", "run 0.5");
 		Assert.True(brakeLight.enabled && engine[0].volume < 0.1f);
 		Assert.Equal(15 * pcar.Revs + 1, engine[1].pitch, 3);
-		Assert.Equal(0.5f + pcar.Revs / 1.5f, engine[1].volume, 3);
+		Assert.Equal(Mathf.Clamp01(0.5f + pcar.Revs / 1.5f), engine[1].volume, 3);
 		Do("axis Vertical 0", "run 0.1");
 		Assert.False(brakeLight.enabled);
 	}

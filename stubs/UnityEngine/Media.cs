@@ -47,12 +47,14 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices = new Vector3[0];
+		Vector3[] points = new Vector3[0];
+		/// <summary>A copy of the mesh's vertices, as Unity hands out; set it to change the mesh.</summary>
+		public Vector3[] vertices { get { return (Vector3[])points.Clone(); } set { points = (Vector3[])value.Clone(); } }
 		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public Color[] colors = new Color[0];
 		public int[] triangles = new int[0];
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
+		public void Clear() { points = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
 		public void RecalculateBounds() { }
 		public void RecalculateNormals() { }
 	}
@@ -100,7 +102,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, spatialBlend, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f;
+		float level = 1f;
+		public float volume { get { return level; } set { level = Mathf.Clamp01(value); } }
+		public float pitch = 1f, spatialBlend, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f;
 		public bool loop, mute, playOnAwake;
 		public AudioRolloffMode rolloffMode;
 		[NonSerialized] bool playing, paused;
