@@ -1,5 +1,4 @@
 // The host's part: the Intro and MainMenu scenes built in code, as Unity's editor would hold them.
-// Buttons carry a Text "button" with their own name, so `show` lists what can be clicked.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
