@@ -57,7 +57,7 @@ namespace UnityEngine
 		{
 			objects.Clear(); behaviours.Clear(); invokes.Clear(); coroutines.Clear(); destroys.Clear(); scenes.Clear(); sceneOrder.Clear();
 			pendingScene = null; pendingAsync = null; fixedAccumulator = 0; QuitRequested = false; building = 0;
-			Time.Reset(); Input.Reset(); Physics.Reset(); AudioSource.all.Clear(); Application.loadedLevel = 0; Application.loadedLevelName = null;
+			Time.Reset(); Input.Reset(); Physics.Reset(); AudioSource.all.Clear(); Random.InitState(12345); Application.loadedLevel = 0; Application.loadedLevelName = null;
 		}
 
 		public static void Run(float seconds)
