@@ -219,13 +219,12 @@ public static class RaceScene
 	static TouchControlManager TouchControls(Transform group, RaceMenuManager menu)
 	{
 		TouchControlManager touch = group.gameObject.AddComponent<TouchControlManager>();
-		Transform buttons = Obj("TouchButtons", group).transform;
-		GameObject back = Button("TouchBackButton", buttons, touch.SettingModeOff).gameObject;
+		GameObject back = Button("TouchBackButton", group, touch.SettingModeOff).gameObject;
 		back.GetComponent<Button>().onClick.AddListener(menu.ConfigureButtonClose);
-		Set(touch, "steerButton", TouchButton("SteerButton", buttons, new Vector3(200, 150, 0), SlideTouchButton.SlideType.AxisHorizontal, false));
-		Set(touch, "gasButton", TouchButton("GasButton", buttons, new Vector3(1150, 150, 0), SlideTouchButton.SlideType.BothVertical, false));
-		Set(touch, "brakeButton", TouchButton("BrakeButton", buttons, new Vector3(1000, 150, 0), SlideTouchButton.SlideType.BothVertical, false));
-		Set(touch, "brakeSlideButton", TouchButton("BrakeSlideButton", buttons, new Vector3(1000, 150, 0), SlideTouchButton.SlideType.BothVertical, false));
+		Set(touch, "steerButton", TouchButton("SteerButton", group, new Vector3(200, 150, 0), SlideTouchButton.SlideType.AxisHorizontal, false));
+		Set(touch, "gasButton", TouchButton("GasButton", group, new Vector3(1150, 150, 0), SlideTouchButton.SlideType.BothVertical, false));
+		Set(touch, "brakeButton", TouchButton("BrakeButton", group, new Vector3(1000, 150, 0), SlideTouchButton.SlideType.BothVertical, false));
+		Set(touch, "brakeSlideButton", TouchButton("BrakeSlideButton", group, new Vector3(1000, 150, 0), SlideTouchButton.SlideType.BothVertical, false));
 		Set(touch, "backButton", back);
 		return touch;
 	}

@@ -201,7 +201,7 @@ namespace UnityEngine
 				if (place != null) place(copy.transform);
 			}
 			finally { building--; }
-			if (building == 0 && copy.activeInHierarchy) foreach (MonoBehaviour m in copy.GetComponentsInTree()) Wake(m);
+			if (building == 0 && copy.activeInHierarchy) foreach (MonoBehaviour m in copy.transform.ComponentsInTree<MonoBehaviour>()) Wake(m);
 			return (Object)map[original];
 		}
 
@@ -253,11 +253,6 @@ namespace UnityEngine
 				return copy;
 			}
 			return value;
-		}
-
-		internal static IEnumerable<MonoBehaviour> GetComponentsInTree(this GameObject g)
-		{
-			return behaviours.Where(m => !m.destroyed && IsUnder(m.transform, g.transform)).ToList();
 		}
 
 		// ---- messages ----

@@ -192,6 +192,14 @@ namespace UnityEngine
 		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
 		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 
+		/// <summary>This object's components of a type and those of its active children, depth first.</summary>
+		internal List<T> ComponentsInTree<T>()
+		{
+			var found = new List<T>(gameObject.GetComponents<T>());
+			foreach (Transform c in children) if (!c.destroyed && c.gameObject.activeInHierarchy) found.AddRange(c.ComponentsInTree<T>());
+			return found;
+		}
+
 		internal T FindInTree<T>(bool down)
 		{
 			T found = gameObject.GetComponent<T>();

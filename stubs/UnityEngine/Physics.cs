@@ -128,7 +128,7 @@ namespace UnityEngine
 		// ---- wheels: a plain kinematic kart ----
 		static void Drive(Rigidbody rb, List<Shape> shapes, float dt)
 		{
-			if (!wheelsOf.TryGetValue(rb, out WheelCollider[] wheels) || wheels.Any(w => w.destroyed)) wheelsOf[rb] = wheels = rb.GetComponentsInTree<WheelCollider>();
+			if (!wheelsOf.TryGetValue(rb, out WheelCollider[] wheels) || wheels.Any(w => w.destroyed)) wheelsOf[rb] = wheels = rb.transform.ComponentsInTree<WheelCollider>().ToArray();
 			Transform body = rb.transform;
 			if (wheels.Length == 0)
 			{
@@ -298,19 +298,6 @@ namespace UnityEngine
 				if (Math.Abs(Vector3.Dot(d, axis)) > ra + rb) return false;
 			}
 			return true;
-		}
-
-
-		internal static T[] GetComponentsInTree<T>(this Component c)
-		{
-			var found = new List<T>();
-			Collect(c.transform, found);
-			return found.ToArray();
-		}
-		static void Collect<T>(Transform t, List<T> found)
-		{
-			found.AddRange(t.gameObject.GetComponents<T>());
-			foreach (Transform child in t.children) if (!child.destroyed && child.gameObject.activeInHierarchy) Collect(child, found);
 		}
 	}
 }
