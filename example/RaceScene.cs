@@ -77,7 +77,7 @@ public static class RaceScene
 		ui.oldLapTimeCase = Obj("OldLapTimeCase", canvas.transform);
 		ui.oldLapTimeText = Text("OldLapTime", ui.oldLapTimeCase.transform);
 		ui.avergeTimeText = Text("LapTimeGap", ui.oldLapTimeCase.transform);
-		Set(ui, "wrongWay", Obj("WrongWay", canvas.transform));
+		Set(ui, "wrongWay", Sign("WrongWay", canvas.transform, "WRONG WAY"));
 		Set(ui, "shortBipAudio", Audio(Obj("ShortBeep", manager.transform), Clip("ShortBeep", 0.2f)));
 		Set(ui, "longBipAudio", Audio(Obj("LongBeep", manager.transform), Clip("LongBeep", 0.6f)));
 		Set(ui, "finishBipAudio", Audio(Obj("FinishBeep", manager.transform), Clip("FinishBeep", 1f)));
@@ -105,7 +105,8 @@ public static class RaceScene
 		SettingsPanel(settings.gameObject, tilt, input);
 		GameObject driveGraph = Obj("DriveGraph", canvas.transform);
 		DriveGraphManager graph = Add<DriveGraphManager>(driveGraph, "baseImage", driveGraph.AddComponent<Image>(),
-			"steerBase", Obj("SteerGraph", driveGraph.transform), "gasBase", Obj("GasGraph", driveGraph.transform), "brakeBase", Obj("BrakeGraph", driveGraph.transform));
+			"steerBase", Sign("SteerGraph", driveGraph.transform, "STEER"), "gasBase", Sign("GasGraph", driveGraph.transform, "GAS"),
+			"brakeBase", Sign("BrakeGraph", driveGraph.transform, "BRAKE"));
 		Button("DriveGraphButton", settings, graph.BaseMode);
 		Button("CameraButton", settings, cameraManager.ChangeCameraMode);
 		Button("MapModeButton", settings, cameraManager.ChangeMapCameraMode);
@@ -182,6 +183,14 @@ public static class RaceScene
 			g.AddComponent<MeshRenderer>();
 			g.AddComponent<Skidmarks>();
 		}
+	}
+
+	/// <summary>An object with a label: a child Text "label" holding the text, so `show` lists it while the object is on.</summary>
+	static GameObject Sign(string name, Transform parent, string label)
+	{
+		GameObject g = Obj(name, parent);
+		Text("label", g.transform, label);
+		return g;
 	}
 
 	/// <summary>A ButtonAnim group under the canvas; its children are the group's buttons.</summary>

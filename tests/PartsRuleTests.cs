@@ -306,34 +306,18 @@ public class PartsRuleTests : GameTest
 	[Fact]
 	public void MapBuilder_KeySStepsLinesDrawingTheChosenCircuit_WrapsAfter14()
 	{
-		MapBuilder builder = null;
-		var lines = new Transform[15];
-		Alone(() =>
-		{
-			GameObject root = Obj("MapBuilder");
-			root.AddComponent<LineRenderer>();
-			for (int k = 0; k < 15; k++)
-			{
-				GameObject c = Obj("Circuit" + k, root.transform);
-				float s = 10 + k;
-				foreach (Vector3 p in new[] { Vector3.zero, new Vector3(s, 0, 0), new Vector3(s, 0, s), new Vector3(0, 0, s) }) Obj("P", c.transform, p);
-				c.AddComponent<WaypointCircuit>();
-				lines[k] = Obj("RaceLine" + k).transform;
-				Obj("Start", lines[k], new Vector3(k, 1, 2 * k)).transform.localRotation = Quaternion.Euler(0, 10 * k, 0);
-			}
-			builder = Add<MapBuilder>(root, "raceLines", lines, "startFinish", Obj("StartFinish"));
-		});
+		Program.Start("MapTools");
+		MapBuilder builder = Object.FindObjectOfType<MapBuilder>();
 		LineRenderer line = builder.GetComponent<LineRenderer>();
 		for (int press = 1; press <= 15; press++)
 		{
-			Input.PressKey(KeyCode.S);
-			Engine.Step();
+			Do("key S");
 			int n = press % 15;
 			Assert.Equal(n, builder.lineNumber);
 			WaypointCircuit circuit = builder.transform.GetChild(n).GetComponent<WaypointCircuit>();
 			Assert.Equal(4 * (10 + n), line.positionCount);
 			for (int i = 0; i < line.positionCount; i++) Assert.True(line.GetPosition(i) == circuit.GetRoutePoint(i).position);
-			Transform start = lines[n].GetChild(0);
+			Transform start = builder.raceLines[n].GetChild(0);
 			Assert.True(builder.startFinish.transform.position == start.position + new Vector3(0, 0.2f, 0));
 			Assert.True(builder.startFinish.transform.rotation == start.rotation);
 		}
@@ -342,42 +326,30 @@ public class PartsRuleTests : GameTest
 	[Fact]
 	public void MapCapture_ScalesAndFlattensVertices_CameraAtHalfTheFirstTwosDifference()
 	{
-		MapCapture capture = null;
-		Transform cam = null;
-		Alone(() =>
-		{
-			GameObject g = Obj("MapMesh");
-			g.AddComponent<MeshFilter>().mesh.vertices = new[] { new Vector3(1, 2, 3), new Vector3(-1, 0.5f, 9), new Vector3(0.2f, -0.4f, 0) };
-			cam = Obj("MapCaptureCamera").transform;
-			capture = Add<MapCapture>(g, "camTransform", cam);
-		});
-		Engine.Step();
+		Program.Start("MapTools");
+		MapCapture capture = Object.FindObjectOfType<MapCapture>();
+		Do("run 0.02");
 		Assert.True(capture.GetComponent<MeshFilter>().mesh.vertices[0] == new Vector3(1, 2, 3));
 		Vector3[] verts = SceneKit.Get<Vector3[]>(capture, "verts");
 		Assert.True(verts[0] == new Vector3(125, 0, 250) && verts[1] == new Vector3(-125, 0, 62.5f) && verts[2] == new Vector3(25, 0, -50));
-		Assert.True(cam.position == new Vector3(125, 0, 93.75f));
+		Assert.True(SceneKit.Get<Transform>(capture, "camTransform").position == new Vector3(125, 0, 93.75f));
 	}
 
 	[Fact]
 	public void MapCamera_FollowsTargetAtItsHeight_RotateCopiesYaw_OffHoldsZero()
 	{
-		MapCamera map = null;
-		Transform target = null;
-		Alone(() =>
-		{
-			target = Obj("Target").transform;
-			map = Add<MapCamera>(Obj("MapCamera"), "target", target);
-		});
+		Program.Start("MapTools");
+		MapCamera map = Object.FindObjectOfType<MapCamera>();
+		Transform target = map.target;
 		target.position = new Vector3(5, 2, 7);
 		target.rotation = Quaternion.Euler(10, 40, 0);
-		Engine.Step();
+		Do("run 0.02");
 		Assert.True(map.transform.position == new Vector3(5, 30, 7));
 		Assert.True(map.transform.rotation == Quaternion.Euler(0, 40, 0));
 
 		map.rotateCamera = false;
-		target.position = new Vector3(-3, 2, 1);
-		Engine.Step();
-		Assert.True(map.transform.position == new Vector3(-3, 30, 1));
+		Do("key S");
+		Assert.True(target.position.x == 5.5f && map.transform.position == new Vector3(5.5f, 30, 0));
 		Assert.True(map.transform.rotation == Quaternion.identity);
 	}
 
