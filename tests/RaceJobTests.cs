@@ -103,7 +103,7 @@ public class RaceJobTests : GameTest
 		{
 			Race(2, 2, dir);
 			AiController[] ais = Ais();
-			AiController crashed = ais[0], stuck = ais[1];
+			AiController stuck = ais[1];
 			Vector3 stuckAt = stuck.transform.position;
 			if (dir == RD.NormalDirection) stuck.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward) * stuck.transform.rotation;
 			else stuck.transform.position += Vector3.up * 5;
@@ -114,19 +114,6 @@ public class RaceJobTests : GameTest
 			Engine.Run(1);
 			Assert.True(stuck.transform.up.y > 0.99f && stuck.transform.position.y < 0.5f);
 			Assert.True(Off(stuck.transform.position) < 3.5f && Vector3.Distance(stuck.transform.position, stuckAt) > 0.5f);
-			if (dir == RD.NormalDirection)
-			{
-				// A standing car with a car at its front sensor backs out, then drives on.
-				Assert.True(Until(() => crashed.driveOn, 6));
-				Vector3 from = crashed.transform.position;
-				player.transform.position = from + crashed.transform.forward * 2.3f;
-				bool reversed = false;
-				Run(1.5f, () => reversed |= crashed.crashReverseMode);
-				Assert.True(reversed);
-				Assert.True(Vector3.Dot(crashed.transform.position - from, Vector3.right) < -0.3f);
-				Engine.Run(4);
-				Assert.True(crashed.transform.position.x > from.x + 10 && !crashed.crashReverseMode && !crashed.crashReverseRouteMode);
-			}
 			float[] start = ais.Select(a => a.ProgressData).ToArray();
 			float off = 0, brake = 0;
 			int frame = 0;
@@ -140,6 +127,22 @@ public class RaceJobTests : GameTest
 			Assert.True(brake > 0);
 			for (int i = 0; i < ais.Length; i++) Assert.True(ais[i].ProgressData > start[i] + 450);
 		}
+		// The player turns across the start straight and waits there: the first AI car to reach it
+		// stops against it, backs away and races on; every AI car finishes its three laps.
+		Restart();
+		Do("run 8", "click SingleRaceButton", "run 1", "slide OpponentSlider 3", "slide LapSlider 3", "click StartButton", "run 16", "button Pause", "run 0.5",
+			"click SettingsButton", "run 0.5", "slide SteeringSensSlider 2", "click SettingsBackButton", "run 0.5", "click ResumeButton", "run 6",
+			"axis Vertical 0.3", "run 6", "axis Vertical 0", "run 8.5", "axis Horizontal 1", "run 3", "axis Horizontal 0");
+		Found();
+		Vector3 parked = player.transform.position;
+		AiController hit = null;
+		Assert.True(Until(() => (hit = Ais().FirstOrDefault(a => a.crashReverseMode)) != null, 20));
+		Vector3 stop = hit.transform.position, forward = hit.transform.forward;
+
+		Assert.True(Vector3.Distance(stop, parked) < 2.5f && Vector3.Dot(parked - stop, forward) > 1);
+		Engine.Run(0.5f);
+		Assert.True(Vector3.Dot(hit.transform.position - stop, forward) < -0.3f);
+		Assert.True(Until(() => Ais().All(a => a.GetComponent<RaceDialogs>().raceProgressData > 3 * rm.trackLenght), 60));
 	}
 
 	[Fact]

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: plain physics. Rigidbodies move by their velocity with no
-// gravity; overlapping colliders get trigger or collision messages but no response; wheels move
-// their body as a plain kinematic kart.
+// gravity; overlapping colliders get trigger or collision messages; two solid colliders on two
+// non-kinematic rigidbodies are pushed apart in the ground plane and lose their closing speed,
+// shared by their masses, with no bounce; nothing else responds; wheels move their body as a
+// plain kinematic kart.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -252,11 +254,43 @@ namespace UnityEngine
 				{
 					Shape a = live[i], b = live[j];
 					if ((a.rb == null && b.rb == null) || a.rb == b.rb || a.c.destroyed || b.c.destroyed) continue;
-					if (a.c.touching.Contains(b.c)) { Message(a.c, b.c, "Stay"); continue; }
-					if (!Overlap(a, b)) continue;
-					a.c.touching.Add(b.c); b.c.touching.Add(a.c);
-					Message(a.c, b.c, "Enter");
+					if (a.c.touching.Contains(b.c)) Message(a.c, b.c, "Stay");
+					else if (Overlap(a, b))
+					{
+						a.c.touching.Add(b.c); b.c.touching.Add(a.c);
+						Message(a.c, b.c, "Enter");
+					}
+					else continue;
+					if (!a.c.isTrigger && !b.c.isTrigger && a.rb != null && b.rb != null && !a.rb.isKinematic && !b.rb.isKinematic) Separate(a, b);
 				}
+		}
+
+		/// <summary>
+		/// Pushes two solid bodies apart along the ground-plane axis of least overlap, shared by
+		/// their masses, and takes away their closing speed along it with no bounce.
+		/// </summary>
+		static void Separate(Shape a, Shape b)
+		{
+			Vector3 d = b.center - a.center, normal = Vector3.zero;
+			float depth = float.MaxValue;
+			foreach (Vector3 raw in a.axes.Concat(b.axes))
+			{
+				Vector3 axis = new Vector3(raw.x, 0, raw.z);
+				if (axis.sqrMagnitude < 1e-8f) continue;
+				axis = axis.normalized;
+				float overlap = a.axes.Concat(b.axes).Sum(e => Math.Abs(Vector3.Dot(e, axis))) - Math.Abs(Vector3.Dot(d, axis));
+				if (overlap < depth) { depth = overlap; normal = Vector3.Dot(d, axis) < 0 ? -axis : axis; }
+			}
+			if (depth <= 0 || depth == float.MaxValue) return;
+			float share = b.rb.mass / (a.rb.mass + b.rb.mass);
+			a.rb.transform.position -= normal * (depth * share);
+			b.rb.transform.position += normal * (depth * (1 - share));
+			a.center -= normal * (depth * share);
+			b.center += normal * (depth * (1 - share));
+			float closing = Vector3.Dot(b.rb.velocity - a.rb.velocity, normal);
+			if (closing >= 0) return;
+			a.rb.velocity += normal * (closing * share);
+			b.rb.velocity -= normal * (closing * (1 - share));
 		}
 
 		static void Message(Collider a, Collider b, string phase)
