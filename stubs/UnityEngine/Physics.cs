@@ -278,7 +278,7 @@ namespace UnityEngine
 				Vector3 axis = new Vector3(raw.x, 0, raw.z);
 				if (axis.sqrMagnitude < 1e-8f) continue;
 				axis = axis.normalized;
-				float overlap = a.axes.Concat(b.axes).Sum(e => Math.Abs(Vector3.Dot(e, axis))) - Math.Abs(Vector3.Dot(d, axis));
+				float overlap = Reach(a, axis) + Reach(b, axis) - Math.Abs(Vector3.Dot(d, axis));
 				if (overlap < depth) { depth = overlap; normal = Vector3.Dot(d, axis) < 0 ? -axis : axis; }
 			}
 			if (depth <= 0 || depth == float.MaxValue) return;
@@ -326,12 +326,17 @@ namespace UnityEngine
 			{
 				if (raw.sqrMagnitude < 1e-8f) continue;
 				Vector3 axis = raw.normalized;
-				float ra = 0, rb = 0;
-				foreach (Vector3 e in a.axes) ra += Math.Abs(Vector3.Dot(e, axis));
-				foreach (Vector3 e in b.axes) rb += Math.Abs(Vector3.Dot(e, axis));
-				if (Math.Abs(Vector3.Dot(d, axis)) > ra + rb) return false;
+				if (Math.Abs(Vector3.Dot(d, axis)) > Reach(a, axis) + Reach(b, axis)) return false;
 			}
 			return true;
+		}
+
+		/// <summary>How far a shape reaches from its centre along a unit axis.</summary>
+		static float Reach(Shape s, Vector3 axis)
+		{
+			float reach = 0;
+			foreach (Vector3 e in s.axes) reach += Math.Abs(Vector3.Dot(e, axis));
+			return reach;
 		}
 	}
 }
