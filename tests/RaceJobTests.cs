@@ -130,15 +130,14 @@ public class RaceJobTests : GameTest
 		// The player turns across the start straight and waits there: the first AI car to reach it
 		// stops against it, backs away and races on; every AI car finishes its three laps.
 		Restart();
-		Do("run 8", "click SingleRaceButton", "run 1", "slide OpponentSlider 3", "slide LapSlider 3", "click StartButton", "run 16", "button Pause", "run 0.5",
-			"click SettingsButton", "run 0.5", "slide SteeringSensSlider 2", "click SettingsBackButton", "run 0.5", "click ResumeButton", "run 6",
-			"axis Vertical 0.3", "run 6", "axis Vertical 0", "run 8.5", "axis Horizontal 1", "run 3", "axis Horizontal 0");
+		Do("run 8", "click SingleRaceButton", "run 1", "slide OpponentSlider 3", "slide LapSlider 3", "click StartButton", "run 16");
+		Settings("slide SteeringSensSlider 2");
+		Do("run 5", "axis Vertical 0.3", "run 6", "axis Vertical 0", "run 8.5", "axis Horizontal 1", "run 3", "axis Horizontal 0");
 		Found();
 		Vector3 parked = player.transform.position;
 		AiController hit = null;
 		Assert.True(Until(() => (hit = Ais().FirstOrDefault(a => a.crashReverseMode)) != null, 20));
 		Vector3 stop = hit.transform.position, forward = hit.transform.forward;
-
 		Assert.True(Vector3.Distance(stop, parked) < 2.5f && Vector3.Dot(parked - stop, forward) > 1);
 		Engine.Run(0.5f);
 		Assert.True(Vector3.Dot(hit.transform.position - stop, forward) < -0.3f);
