@@ -340,7 +340,7 @@ public class AiController : MonoBehaviour
             {
                 if (!crf)
                 {
-                    progressDistance = progressDistance - 5;
+                    progressDistance = progressDistance - (RaceDirection == RD.normalDirectioin ? 5 : -5);
                     crf = true;
                 }
                 
@@ -355,9 +355,9 @@ public class AiController : MonoBehaviour
                 gas = (180 - (speedAngle * speedFactor)) / 180;
                 if (speedAngle > brakeAngle && carContrllr.carSpeed > minCarSpeed * 1.7f)
                 {
-                    gas = 0;
                     brake = 1 - gas * 1.25f;
                     brake = Mathf.Clamp(brake, 0, 1);
+                    gas = 0;
                 }
                 else
                 {
@@ -368,6 +368,7 @@ public class AiController : MonoBehaviour
             {
                 // Adds a third per second, so throttle goes from zero to full in three seconds.
                 gas = gas + Time.deltaTime / 3;
+                brake = 0;
                 }
 
             if (crashAlert)

@@ -104,6 +104,7 @@ public class GameMusicManager : MonoBehaviour
     myAudioSource.time = 0;
     volumeVal = 0;
     playing = true;
+    stoping = false;
     myAudioSource.Play();
 
     playingRaceMusics = true;
@@ -125,6 +126,7 @@ public class GameMusicManager : MonoBehaviour
     // The finish track starts at full volume with no fade-in and plays only once.
     volumeVal = 1;
     playing = true;
+    stoping = false;
     myAudioSource.loop = false;
     myAudioSource.Play();
   }
@@ -136,6 +138,7 @@ public class GameMusicManager : MonoBehaviour
     myAudioSource.clip = menuMusic;
     volumeVal = 0;
     playing = true;
+    stoping = false;
     myAudioSource.loop = true;
     myAudioSource.Play();
   }

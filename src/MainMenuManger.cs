@@ -29,8 +29,8 @@ public class MainMenuManger : MonoBehaviour
 	bool controlSetting;
 	bool returnSetings;
 	bool mainmenu = true;
-	bool singleRace = true;
-	bool cupRace = true;
+	bool singleRace;
+	bool cupRace;
 
 	SingleRaceManager singleRaceManager;
 

@@ -37,11 +37,11 @@ public class MapBuilder : MonoBehaviour
 	{
 		circuit = transform.GetChild (lineNumber).gameObject.GetComponent<WaypointCircuit> ();
 		// The track length is truncated to an int and used as the number of points, one per unit
-		// of length.
+		// of length, and a last point closes the line at the start.
 		tracklenght = (int)circuit.trackLenght;
-		points = new Vector3[tracklenght];
+		points = new Vector3[tracklenght + 1];
 		GetComponent<LineRenderer> ().SetVertexCount (points.Length);
-		for (int i = 0; i < tracklenght; i++) {
+		for (int i = 0; i <= tracklenght; i++) {
 			if (i == tracklenght) {
 				points [i] = circuit.GetRoutePoint (0).position;
 			} else {

@@ -314,8 +314,8 @@ public class PlayerCameraManager : MonoBehaviour
 			// Update then sets the camera's local position and rotation to zero each frame in this
 			// mode.
 			camTransform.parent = bumperCamPos;
-			transform.localPosition = Vector3.zero;
-			transform.localEulerAngles = Vector3.zero;
+			camTransform.localPosition = Vector3.zero;
+			camTransform.localEulerAngles = Vector3.zero;
 		}
 	}
 }

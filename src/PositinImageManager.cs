@@ -50,7 +50,7 @@ public class PositinImageManager : MonoBehaviour {
              {
                  reverseCameraDistance = -2;
              }
-             if ((myRaceDialogs.raceProgressData - playerRaceDialogs.raceProgressData <= cameraDistance) && ( (myRaceDialogs.raceProgressData - playerRaceDialogs.raceProgressData >= -2))
+             if ((myRaceDialogs.raceProgressData - playerRaceDialogs.raceProgressData <= cameraDistance) && ( (myRaceDialogs.raceProgressData - playerRaceDialogs.raceProgressData >= reverseCameraDistance))
              && ((playerRaceDialogs.racePosition - posRange <= myRaceDialogs.racePosition) && (playerRaceDialogs.racePosition + posRange >= myRaceDialogs.racePosition)))
              {
                  CaseImage.enabled = true;

@@ -97,7 +97,7 @@ public class SlideTouchButton : MonoBehaviour , IPointerDownHandler, IPointerUpH
 				if (slideType == SlideType.AxisVertical || slideType == SlideType.BothVertical) {
 						oldData = pointerData.position.y;
 						if (snapToFinger == true) {
-								moveVal = Mathf.Clamp (pointerData.position.y, CenterPos.position.y, maxPos.position.y);
+								moveVal = Mathf.Clamp (pointerData.position.y, minPos.position.y, maxPos.position.y);
 								sliderGraphic.transform.position = new Vector3 (sliderGraphic.transform.position.x, moveVal, 0f);
 						}
 				} 
@@ -191,16 +191,16 @@ public class SlideTouchButton : MonoBehaviour , IPointerDownHandler, IPointerUpH
 								if (slideType == SlideType.AxisHorizontal) {
 										if (pointerData.position.x >= CenterPos.position.x + 15f) {
 												if (negativeMode == true) {
-														value = Mathf.MoveTowards (value, -1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, -1f, Time.unscaledDeltaTime * touchGravity);
 												} else {
-														value = Mathf.MoveTowards (value, 1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, 1f, Time.unscaledDeltaTime * touchGravity);
 												}
 										}
 										if (pointerData.position.x <= CenterPos.position.x - 15f) {
 												if (negativeMode == true) {
-														value = Mathf.MoveTowards (value, 1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, 1f, Time.unscaledDeltaTime * touchGravity);
 												} else {
-														value = Mathf.MoveTowards (value, -1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, -1f, Time.unscaledDeltaTime * touchGravity);
 												}
 										}
 										if (pointerData.position.x > CenterPos.position.x - 15f) {
@@ -213,16 +213,16 @@ public class SlideTouchButton : MonoBehaviour , IPointerDownHandler, IPointerUpH
 								if (slideType == SlideType.AxisVertical) {
 										if (pointerData.position.y >= CenterPos.position.y + 15f) {
 												if (negativeMode == true) {
-														value = Mathf.MoveTowards (value, -1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, -1f, Time.unscaledDeltaTime * touchGravity);
 												} else {
-														value = Mathf.MoveTowards (value, 1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, 1f, Time.unscaledDeltaTime * touchGravity);
 												}
 										}
 										if (pointerData.position.y <= CenterPos.position.y - 15f) {
 												if (negativeMode == true) {
-														value = Mathf.MoveTowards (value, 1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, 1f, Time.unscaledDeltaTime * touchGravity);
 												} else {
-														value = Mathf.MoveTowards (value, -1f, Time.unscaledTime * touchGravity);
+														value = Mathf.MoveTowards (value, -1f, Time.unscaledDeltaTime * touchGravity);
 												}
 										}
 										if (pointerData.position.y > CenterPos.position.y - 15f) {
@@ -234,14 +234,14 @@ public class SlideTouchButton : MonoBehaviour , IPointerDownHandler, IPointerUpH
 
 								if (slideType == SlideType.BothHorizontal || slideType == SlideType.BothVertical) {
 										if (negativeMode == true) {
-												value = Mathf.MoveTowards (value, -1f, Time.unscaledTime * touchGravity);
+												value = Mathf.MoveTowards (value, -1f, Time.unscaledDeltaTime * touchGravity);
 										} else {
-												value = Mathf.MoveTowards (value, 1f, Time.unscaledTime * touchGravity);
+												value = Mathf.MoveTowards (value, 1f, Time.unscaledDeltaTime * touchGravity);
 										}
 								}
 						}
 						if (tabed == false) {
-								value = Mathf.MoveTowards (value, 0f, Time.unscaledTime * touchGravity);
+								value = Mathf.MoveTowards (value, 0f, Time.unscaledDeltaTime * touchGravity);
 						}
 				}
 				if (oldVal != value) {
@@ -275,11 +275,13 @@ public class SlideTouchButton : MonoBehaviour , IPointerDownHandler, IPointerUpH
 			if(buttonType == ButtonType.Touch)
 			{
 				PlayerPrefs.SetInt(myName,1); 
+				slideMode = false;
 				modeText.text = "TOUCH";
 			}
 			if(buttonType == ButtonType.Slide)
 			{
 				PlayerPrefs.SetInt(myName,2); 
+				slideMode = true;
 				modeText.text = "SLIDE";
 			}
 				ChangeSprite();

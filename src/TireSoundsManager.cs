@@ -61,7 +61,7 @@ public class TireSoundsManager : MonoBehaviour
 			// Lerp clamps its factor, so pitch stays between 1 and 2. For example, 0.5 plus a
 			// speed share of 0.3 gives 1.8.
 			grassAudioSource.pitch = Mathf.Lerp(1f, 2f, grassPitch + speedAmount);
-			grassAudioSource.volume = Mathf.Lerp(0.5f, 1f, (grassPitch + speedAmount) * (SetupsManager.sfxVol * 3));
+			grassAudioSource.volume = Mathf.Lerp(0.5f, 1f, (grassPitch + speedAmount) * (SetupsManager.sfxVol * 3)) * SetupsManager.sfxVol;
 			if(grassAudioSource.isPlaying == false){
 				grassAudioSource.time = Random.Range(0, grassAudioSource.clip.length);
 				grassAudioSource.Play();

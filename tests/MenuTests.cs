@@ -168,6 +168,8 @@ public class MenuTests : GameTest
 		Do("run 15");
 		Assert.False(music.isPlaying);
 
+		// A track started while a fade-out is still running plays on.
+		manager.StopMusics();
 		manager.PlayMenuMusic();
 		Do("run 1");
 		float at = music.time;

@@ -121,10 +121,12 @@ public class PartsRuleTests : GameTest
 		Assert.Equal(SlideTouchButton.ButtonType.Touch, steer.buttonType);
 		Assert.Equal(1, PlayerPrefs.GetInt("SteerButton"));
 		Do("touch SteerButton 300 150", "run 0.1");
+		Assert.Equal(0.4f, steer.value, 3);
+		Do("run 0.2");
 		Assert.Equal(1f, steer.value);
-		Do("touch SteerButton 100 150", "run 0.1");
+		Do("touch SteerButton 100 150", "run 0.6");
 		Assert.Equal(-1f, steer.value);
-		Do("release SteerButton", "run 0.1");
+		Do("release SteerButton", "run 0.3");
 		Assert.Equal(0f, steer.value);
 
 		Engine.LoadScene("SingleRace");
@@ -315,8 +317,8 @@ public class PartsRuleTests : GameTest
 			int n = press % 15;
 			Assert.Equal(n, builder.lineNumber);
 			WaypointCircuit circuit = builder.transform.GetChild(n).GetComponent<WaypointCircuit>();
-			Assert.Equal(4 * (10 + n), line.positionCount);
-			for (int i = 0; i < line.positionCount; i++) Assert.True(line.GetPosition(i) == circuit.GetRoutePoint(i).position);
+			Assert.Equal(4 * (10 + n) + 1, line.positionCount);
+			for (int i = 0; i < line.positionCount; i++) Assert.True(line.GetPosition(i) == circuit.GetRoutePoint(i % (line.positionCount - 1)).position);
 			Transform start = builder.raceLines[n].GetChild(0);
 			Assert.True(builder.startFinish.transform.position == start.position + new Vector3(0, 0.2f, 0));
 			Assert.True(builder.startFinish.transform.rotation == start.rotation);

@@ -132,7 +132,7 @@ public class RaceJobTests : GameTest
 		Restart();
 		Do("run 8", "click SingleRaceButton", "run 1", "slide OpponentSlider 3", "slide LapSlider 3", "click StartButton", "run 16");
 		Settings("slide SteeringSensSlider 2");
-		Do("run 5", "axis Vertical 0.3", "run 6", "axis Vertical 0", "run 8.5", "axis Horizontal 1", "run 3", "axis Horizontal 0");
+		Do("run 5", "axis Vertical 0.3", "run 6", "axis Vertical 0", "run 9", "axis Horizontal 1", "run 3", "axis Horizontal 0");
 		Found();
 		Vector3 parked = player.transform.position;
 		AiController hit = null;

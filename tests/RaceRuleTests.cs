@@ -248,9 +248,14 @@ public class RaceRuleTests : GameTest
 		Assert.True(ai.gas > 0.9f && ai.brake == 0, "straight");
 		Put(ai, 60);
 		for (int i = 0; i < 10; i++) { Speed(ai, 75); Engine.Step(); }
-		Assert.True(ai.speedAngle > 40);
+		Assert.InRange(ai.speedAngle, 40, 100);
 		Assert.Equal(0f, ai.gas);
-		Assert.True(ai.brake > 0);
+		// The brake grows with the angle, and lets go once the car is below minCarSpeed.
+		Assert.Equal(1 - (180 - ai.speedAngle * 1.5f) / 180 * 1.25f, ai.brake, 3);
+		Speed(ai, 30);
+		Engine.Step();
+		Assert.Equal(0f, ai.brake);
+		Assert.True(ai.gas > 0);
 	}
 
 	[Theory]
@@ -275,16 +280,18 @@ public class RaceRuleTests : GameTest
 		Assert.Equal(lane, ai.overtakeOfsset, 3);
 	}
 
-	[Fact]
-	public void Sensors_CrashReverseStartsSlowOnTheCarsSideAndEndsBackInLaneOrByTheRearTrigger()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void Sensors_CrashReverseStartsSlowOnTheCarsSideAndEndsBackInLaneOrByTheRearTrigger(bool reverseRace)
 	{
-		Race(1);
+		Race(1, reverse: reverseRace);
 		AiController ai = ais[0].GetComponent<AiController>();
 		SenorsManager sensors = ai.GetComponent<SenorsManager>();
 		foreach (float side in new[] { -3f, 3f })
 		{
 			Put(ai, -10, side);
-			Engine.Step();
+			Steps(20);
 			Assert.Equal(side, ai.CarRoadPos, 1);
 			Speed(ai, 5);
 			sensors.ReverseMode();
@@ -293,8 +300,11 @@ public class RaceRuleTests : GameTest
 			sensors.ReverseMode();
 			Assert.True(sensors.crashReverse && ai.crashReverseMode);
 			Assert.Equal(Mathf.Sign(side) * ai.targetRouteOffset / 2, ai.routeOffset, 3);
+			float progress = ai.progressDistance;
 			Engine.Step();
 			Assert.True(sensors.crashReverse);
+			// Progress is pulled back 5 against the way of the race, behind the car.
+			Assert.InRange((reverseRace ? -1 : 1) * (ai.progressDistance - progress), -5.5f, -4.5f);
 			if (side < 0)
 			{
 				Put(ai, -10, 1.5f);
