@@ -248,7 +248,7 @@ public class RaceRuleTests : GameTest
 		Assert.True(ai.gas > 0.9f && ai.brake == 0, "straight");
 		Put(ai, 60);
 		for (int i = 0; i < 10; i++) { Speed(ai, 75); Engine.Step(); }
-		Assert.InRange(ai.speedAngle, 40, 100);
+		Assert.True(ai.speedAngle > 40 && ai.speedAngle < 100);
 		Assert.Equal(0f, ai.gas);
 		// The brake grows with the angle, and lets go once the car is below minCarSpeed.
 		Assert.Equal(1 - (180 - ai.speedAngle * 1.5f) / 180 * 1.25f, ai.brake, 3);
