@@ -1,5 +1,5 @@
-// Jobs 1, 2, 3, 11, 13 and 16 (DESIGN.md section 5): the intro, the main menu and its panels,
-// single race setup, settings, music and joystick navigation, driven as a user would.
+// The intro, the main menu and its panels, single race setup, settings, music and joystick
+// navigation, driven as a user would.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,7 +11,7 @@ using Xunit;
 public class MenuTests : GameTest
 {
 	[Fact]
-	public void Job01_IntroFillsTheBarCountsTheSplashAndLoadsTheMenu()
+	public void IntroFillsTheBarCountsTheSplashAndLoadsTheMenu()
 	{
 		Do("run 2.5");
 		Assert.Contains("LoadingBar: filled 0.00", Program.Show());
@@ -35,7 +35,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job02_MenuPanelsOpenAndCloseExitQuitsLinksOpenAndBannerFromSecondLaunch()
+	public void MenuPanelsOpenAndCloseExitQuitsLinksOpenAndBannerFromSecondLaunch()
 	{
 		var output = new StringWriter();
 		Engine.Output = output;
@@ -77,7 +77,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job03_SingleRaceChoicesAreKeptRestoredAndLoadTheRace()
+	public void SingleRaceChoicesAreKeptRestoredAndLoadTheRace()
 	{
 		Do("run 8", "click SingleRaceButton", "run 1");
 		Assert.False(Get<Button>("PrevTrackButton").interactable);
@@ -114,7 +114,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job11_SettingsAreSavedAppliedAndRestored()
+	public void SettingsAreSavedAppliedAndRestored()
 	{
 		string[] sliders = { "MusicVolSlider", "SfxVolSlider", "SpeedTypeSlider", "SkidmarkSlider", "AntiAliasingSlider", "CamTiltSlider", "SteeringSensSlider", "BrakePowerSlider" };
 		float[] values = { 0.7f, 0.4f, -1, 1, 2, 1, 1.5f, 0.8f };
@@ -133,7 +133,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job13_MusicLoopsFadesFinishesAndPausesWithTime()
+	public void MusicLoopsFadesFinishesAndPausesWithTime()
 	{
 		Do("run 2");
 		AudioSource music = Get<AudioSource>("MusicAudioSource");
@@ -183,7 +183,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job16_AJoystickSwitchesButtonNavigationOn()
+	public void AJoystickSwitchesButtonNavigationOn()
 	{
 		foreach (bool joystick in new[] { true, false })
 		{

@@ -1,4 +1,4 @@
-// The rules, branches and error paths the jobs rest on: input mapping, touch buttons, menu
+// The rules, branches and error paths the game rests on: input mapping, touch buttons, menu
 // animation, the circuit, the car, its wheel effects and sounds, and the map and camera tools.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The race rules the jobs rest on: ranking, eliminations, lap counting, best laps, HUD texts and
+// The race rules the game rests on: ranking, eliminations, lap counting, best laps, HUD texts and
 // the AI's driving, overtaking, crash and reset decisions, through the SingleRace scene.
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job tests (DESIGN.md section 5, jobs 4-10, 12, 14) on the SingleRace scene the example builds.
+// The race as a player meets it, on the SingleRace scene the example builds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,7 @@ using Xunit;
 using static RaceManager;
 using Obj = UnityEngine.Object;
 
-public class RaceJobTests : GameTest
+public class RaceTests : GameTest
 {
 	RaceManager rm;
 	GameObject player;
@@ -58,7 +58,7 @@ public class RaceJobTests : GameTest
 	static void Settings(params string[] commands) { SettingsOn(); Do(commands); SettingsOff(); }
 
 	[Fact]
-	public void Job4_GridTrackLengthAndCountdown()
+	public void GridTrackLengthAndCountdown()
 	{
 		var output = new StringWriter();
 		Engine.Output = output;
@@ -97,7 +97,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job5_AiFollowsRouteBothWaysBrakesReversesAndIsReset()
+	public void AiFollowsRouteBothWaysBrakesReversesAndIsReset()
 	{
 		foreach (RD dir in new[] { RD.NormalDirection, RD.ReverseDirection })
 		{
@@ -145,7 +145,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job6_AxesTouchResetAndSettingsDriveThePlayer()
+	public void AxesTouchResetAndSettingsDriveThePlayer()
 	{
 		Race(0, 1);
 		Vector3 grid = player.transform.position;
@@ -185,7 +185,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job7_LapsTimesPositionsBestLapFinishReverse()
+	public void LapsTimesPositionsBestLapFinishReverse()
 	{
 		Race(1, 2);
 		var positions = new HashSet<string>();
@@ -235,7 +235,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job8_KnockoutDontLastAndTimeTrial()
+	public void KnockoutDontLastAndTimeTrial()
 	{
 		// Knockout: a car stuck at the start is last when the others end lap 1, and is out.
 		Race(2, 3, RD.NormalDirection, RaceType.KnockoutRace);
@@ -281,7 +281,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job9_HudSpeedUnitsPositionSuffixFpsAndDriveGraph()
+	public void HudSpeedUnitsPositionSuffixFpsAndDriveGraph()
 	{
 		Race(2, 1);
 		// Once the race is on, a label over the opponent just ahead shows its position.
@@ -309,7 +309,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job10_RaceMenuPauseResumeSettingsRestartMainMenu()
+	public void RaceMenuPauseResumeSettingsRestartMainMenu()
 	{
 		Race(1, 1);
 		Do("axis Vertical 1", "run 8");
@@ -350,7 +350,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job12_CameraViewsMapModesZoomAndIcons()
+	public void CameraViewsMapModesZoomAndIcons()
 	{
 		Race(1, 1);
 		Engine.Step();
@@ -394,7 +394,7 @@ public class RaceJobTests : GameTest
 	}
 
 	[Fact]
-	public void Job14_EngineSkidGrassBrakeLightDriverAxleMudguard()
+	public void EngineSkidGrassBrakeLightDriverAxleMudguard()
 	{
 		Race(0, 1);
 		Do("run 1");
