@@ -178,11 +178,11 @@ public class RaceManager : MonoBehaviour {
                 gridRotation = Quaternion.LookRotation(-circuit.GetRoutePoint(startPos).direction);
             }
             gridPosition = circuit.GetRoutePoint(startPos).position;
-                    GameObject grid = Instantiate(GridPrefab, gridPosition, gridRotation) as GameObject;
+                    GameObject grid = Instantiate(GridPrefab, gridPosition, gridRotation);
                     grid.transform.position += grid.transform.right * gridPosWidthOffset;
             if (i==totalOpponents)
             {
-                playerCar = Instantiate(playerCarPrefab, grid.transform.position + grid.transform.up * carStartPosYOffset, gridRotation) as GameObject;
+                playerCar = Instantiate(playerCarPrefab, grid.transform.position + grid.transform.up * carStartPosYOffset, gridRotation);
                 playerCar.GetComponent<AiController>().progressDistance = startPos;
                 playerCar.GetComponent<AiController>().routeOffset = -gridPosWidthOffset;
                 playerCar.GetComponent<RaceDialogs>().totalLap = totalLap;
@@ -199,11 +199,11 @@ public class RaceManager : MonoBehaviour {
             }
             else
             {
-                GameObject aiCar = Instantiate(AiCarPrefab, grid.transform.position + grid.transform.up * carStartPosYOffset, gridRotation) as GameObject;
+                GameObject aiCar = Instantiate(AiCarPrefab, grid.transform.position + grid.transform.up * carStartPosYOffset, gridRotation);
                 aiCar.GetComponent<AiController>().progressDistance = startPos;
                 aiCar.GetComponent<AiController>().routeOffset = -gridPosWidthOffset;
                 aiCar.GetComponent<RaceDialogs>().totalLap = totalLap;
-                GameObject positionCase = Instantiate(PosImagePrefab, aiCar.transform.position, aiCar.transform.rotation) as GameObject;
+                GameObject positionCase = Instantiate(PosImagePrefab, aiCar.transform.position, aiCar.transform.rotation);
                 aiCar.SetActive(true);
                 positionCase.GetComponent<PositinImageManager>().target = aiCar.transform;
                 positionCase.transform.parent = PosImagesCanvas.transform;
