@@ -75,7 +75,7 @@ public class AiController : MonoBehaviour
     /// <summary>
     /// Random lane bias set by RandomRoute.
     /// </summary>
-    float rf;
+    float randomRouteOffset;
     float turningOffset;
 
     [Range(1, 10)] [SerializeField] private float turnFactor = 5f;
@@ -148,7 +148,7 @@ public class AiController : MonoBehaviour
     /// <summary>
     /// Latch so the progress pullback on entering crashReverseMode happens only once per crash.
     /// </summary>
-    bool crf;
+    bool crashReverseStarted;
 
     // Use this for initialization
     void Start()
@@ -167,9 +167,8 @@ public class AiController : MonoBehaviour
     void FixedUpdate()
     {
         // turningOffset still holds the previous step's value, as it is recomputed below. Example:
-        // sideTriggerVal 0, rf 1, turningOffset 0.2, turnFactor 5 gives 0.
-        float trRout = (sideTriggerVal + rf + (-turningOffset * turnFactor));
-        float targetRouteClamp = Mathf.Clamp(trRout, -targetRouteOffset, targetRouteOffset);
+        // sideTriggerVal 0, randomRouteOffset 1, turningOffset 0.2, turnFactor 5 gives 0.
+        float targetRouteClamp = Mathf.Clamp(sideTriggerVal + randomRouteOffset + (-turningOffset * turnFactor), -targetRouteOffset, targetRouteOffset);
         if (!crashReverseMode && !crashReverseRouteMode)
         {
             // Moves at most one unit per second so lane changes stay gradual; frozen while
@@ -331,17 +330,17 @@ public class AiController : MonoBehaviour
         {
             if (!crashReverseMode)
             {
-                crf = false;
+                crashReverseStarted = false;
             }
 
             // On entering this mode progress is pulled back 5 so the target lies behind the car;
             // the car then reverses with mirrored steering.
             if (crashReverseMode)
             {
-                if (!crf)
+                if (!crashReverseStarted)
                 {
                     progressDistance = progressDistance - (RaceDirection == RD.normalDirectioin ? 5 : -5);
-                    crf = true;
+                    crashReverseStarted = true;
                 }
                 
                 carContrllr.Move(-steer, 0, -1, 0);
@@ -435,11 +434,11 @@ public class AiController : MonoBehaviour
 
         if (playerControl)
         {
-            rf = 0;
+            randomRouteOffset = 0;
         }
         else
         {
-            rf = Random.Range(-targetRouteOffset, targetRouteOffset);
+            randomRouteOffset = Random.Range(-targetRouteOffset, targetRouteOffset);
         }
     }
 
