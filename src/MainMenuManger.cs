@@ -56,11 +56,11 @@ public class MainMenuManger : MonoBehaviour
 
 		singleRaceManager = GetComponent<SingleRaceManager> ();
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
-		Invoke("MBOn" , 0.1f);
+		Invoke("MainButtonsOn" , 0.1f);
 		Invoke("LoadBannerAd" , 1.0f);
 	}
 
-	void MBOn ()
+	void MainButtonsOn ()
 	{
 		mainButtonsAnim.MoveButtons (true , 4.0f);
 	}
@@ -179,7 +179,7 @@ public class MainMenuManger : MonoBehaviour
 
 	public void StartSingleRace ()
 	{
-		StartCoroutine (LSR ());
+		StartCoroutine (StartLoadingScreen ());
 		singleRaceButtonsAnim.MoveButtons (false , 0.0f);
 
 		// admanager may still be unset if LoadBannerAd has not run yet, so it is looked up here
@@ -244,7 +244,7 @@ public class MainMenuManger : MonoBehaviour
 	/// Turns on the loading overlay, waits 0.3 s of scaled time, and then starts ScreenOnOff's
 	/// loading animation with the arguments -1 and 1.
 	/// </summary>
-	IEnumerator LSR ()
+	IEnumerator StartLoadingScreen ()
 	{
 		myScreenOnOffGameObject.SetActive (true);
 		yield return new WaitForSeconds (0.3f);
